@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// Spawns particles along its up axis at emissionRate per second for as long as it stays enabled.
+/// </summary>
+public class Emitter : MonoBehaviour
+{
+    [SerializeField] Particle particlePrefab;
+
+    [SerializeField] private float emissionRate = 2;
+    [SerializeField] private float strength = 1;
+    [SerializeField] private float lifetime = 2;
+
+    private async void OnEnable()
+    {
+        while (enabled)
+        {
+            // emissionRate 2 gives a 0.5 s wait between particles; a rate of 0 makes the wait
+            // infinite.
+            await Awaitable.WaitForSecondsAsync(1 / emissionRate);
+            Emit();
+        }
+    }
+
+    private void Emit()
+    {
+        var newParticle = Instantiate(particlePrefab, transform.position, transform.rotation);
+        newParticle.SetLifetime(lifetime);
+        newParticle.SetVelocity(transform.up * strength);
+    }
+}

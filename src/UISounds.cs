@@ -1,0 +1,34 @@
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One-shot UI feedback sounds; each play is skipped when its event is unset.
+/// </summary>
+public class UISounds : MonoBehaviour
+{
+    [SerializeField] EventReference select;
+    [SerializeField] EventReference bigSelect;
+    [SerializeField] EventReference deselect;
+    
+    public void PlaySelect()
+    {
+        if (select.IsNull)
+            return;
+        RuntimeManager.CreateInstance(select).start();
+    }
+    
+    public void PlayBigSelect()
+    {
+        if (bigSelect.IsNull)
+            return;
+        RuntimeManager.CreateInstance(bigSelect).start();
+    }
+    
+    public void PlayDeselect()
+    {
+        if (deselect.IsNull)
+            return;
+        RuntimeManager.CreateInstance(deselect).start();
+    }
+}
