@@ -22,6 +22,21 @@ public class Emitter : MonoBehaviour
         }
     }
 
+    public void SetEmissionRate(float newEmissionRate)
+    {
+        emissionRate = newEmissionRate;
+    }
+
+    public void SetStrength(float newStrength)
+    {
+        strength = newStrength;
+    }
+
+    public void SetLifetime(float newLifetime)
+    {
+        lifetime = newLifetime;
+    }
+
     private void Emit()
     {
         var newParticle = Instantiate(particlePrefab, transform.position, transform.rotation);

@@ -17,6 +17,10 @@ public class EmitterEditor : PlayModeEditor
 
     private void Start()
     {
+        var emitter = _target.GetComponent<Emitter>();
+        _spawnRate.onValueChanged.AddListener(emitter.SetEmissionRate);
+        _momentum.onValueChanged.AddListener(emitter.SetStrength);
+        _lifetime.onValueChanged.AddListener(emitter.SetLifetime);
         Spawn();
     }
 

@@ -7,6 +7,16 @@ using UnityEngine;
 /// </summary>
 public abstract class PlayModeEditor : MonoBehaviour
 {
+    protected Selectable _target;
+
+    /// <summary>
+    /// The Selectable that spawns the panel hands itself over, so the panel knows what it edits.
+    /// </summary>
+    public void SetTarget(Selectable target)
+    {
+        _target = target;
+    }
+
     public abstract Task Spawn();
     public abstract Task<PlayModeEditor> Despawn();
 }

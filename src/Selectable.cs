@@ -104,6 +104,7 @@ public class Selectable : MonoBehaviour
         {
             // Requires an object tagged EditorCanvas in the scene to parent the panel to.
             _editorInstance = Instantiate(playModeEditor, GameObject.FindGameObjectWithTag("EditorCanvas").transform);
+            _editorInstance.SetTarget(this);
         }
     }
     

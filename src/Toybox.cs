@@ -41,11 +41,9 @@ public class Toybox : MonoBehaviour
 
     async Task Show()
     {
-        // Without an open sound set, Show does nothing at all, so the box never opens.
-        if (open.IsNull)
-            return;
-        
-        RuntimeManager.CreateInstance(open).start();
+        // An unset open sound skips only the sound.
+        if (!open.IsNull)
+            RuntimeManager.CreateInstance(open).start();
         
         _shown = true;
         await _rect.DOLocalMove(new Vector3(_rect.localPosition.x, -720f, 0) , 1f/3f).SetEase(Ease.OutCubic).AsyncWaitForCompletion();
@@ -53,12 +51,9 @@ public class Toybox : MonoBehaviour
 
     public async Task Hide()
     {
-        // Likewise Hide without a close sound leaves Shown true, so the cursor stays in toybox
-        // mode.
-        if (close.IsNull)
-            return;
-        
-        RuntimeManager.CreateInstance(close).start();
+        // Likewise an unset close sound skips only the sound.
+        if (!close.IsNull)
+            RuntimeManager.CreateInstance(close).start();
         
         // Shown flips before the tween, so callers reading it right after see the new state.
         _shown = false;
