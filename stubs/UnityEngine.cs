@@ -154,7 +154,7 @@ public class Transform : Component
     }
 
     /// <summary>
-    /// Parents move their children; none here is turned or scaled, so neither is composed.
+    /// Parents move their children; a parent's turn and scale are not composed, as no caller reads a child of a turned or scaled one.
     /// </summary>
     public Vector3 position
     {
