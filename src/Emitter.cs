@@ -11,15 +11,26 @@ public class Emitter : MonoBehaviour
     [SerializeField] private float strength = 1;
     [SerializeField] private float lifetime = 2;
 
+    private int _disables;
+
     private async void OnEnable()
     {
+        int disables = _disables;
         while (enabled)
         {
             // emissionRate 2 gives a 0.5 s wait between particles; a rate of 0 makes the wait
             // infinite.
             await Awaitable.WaitForSecondsAsync(1 / emissionRate);
+            // A disable or destroy during the wait ends this loop; enabling again starts a new one.
+            if (_disables != disables)
+                return;
             Emit();
         }
+    }
+
+    private void OnDisable()
+    {
+        _disables++;
     }
 
     public void SetEmissionRate(float newEmissionRate)

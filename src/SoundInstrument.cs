@@ -15,7 +15,7 @@ public class SoundInstrument : MonoBehaviour
             return;
         if (onCollide.IsNull)
             return;
-        RuntimeManager.CreateInstance(onCollide).start();
+        RuntimeManager.PlayOneShot(onCollide);
     }
 
     private void OnCollisionStay(Collision other)
@@ -25,7 +25,7 @@ public class SoundInstrument : MonoBehaviour
         if (onStay.IsNull)
             return;
         // Stay fires every physics step while in contact, starting a new event instance each time.
-        RuntimeManager.CreateInstance(onStay).start();
+        RuntimeManager.PlayOneShot(onStay);
     }
     
     private void OnCollisionExit(Collision other)
@@ -34,6 +34,6 @@ public class SoundInstrument : MonoBehaviour
             return;
         if (onExit.IsNull)
             return;
-        RuntimeManager.CreateInstance(onExit).start();
+        RuntimeManager.PlayOneShot(onExit);
     }
 }

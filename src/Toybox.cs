@@ -43,7 +43,7 @@ public class Toybox : MonoBehaviour
     {
         // An unset open sound skips only the sound.
         if (!open.IsNull)
-            RuntimeManager.CreateInstance(open).start();
+            RuntimeManager.PlayOneShot(open);
         
         _shown = true;
         await _rect.DOLocalMove(new Vector3(_rect.localPosition.x, -720f, 0) , 1f/3f).SetEase(Ease.OutCubic).AsyncWaitForCompletion();
@@ -53,7 +53,7 @@ public class Toybox : MonoBehaviour
     {
         // Likewise an unset close sound skips only the sound.
         if (!close.IsNull)
-            RuntimeManager.CreateInstance(close).start();
+            RuntimeManager.PlayOneShot(close);
         
         // Shown flips before the tween, so callers reading it right after see the new state.
         _shown = false;

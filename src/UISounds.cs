@@ -15,20 +15,20 @@ public class UISounds : MonoBehaviour
     {
         if (select.IsNull)
             return;
-        RuntimeManager.CreateInstance(select).start();
+        RuntimeManager.PlayOneShot(select);
     }
     
     public void PlayBigSelect()
     {
         if (bigSelect.IsNull)
             return;
-        RuntimeManager.CreateInstance(bigSelect).start();
+        RuntimeManager.PlayOneShot(bigSelect);
     }
     
     public void PlayDeselect()
     {
         if (deselect.IsNull)
             return;
-        RuntimeManager.CreateInstance(deselect).start();
+        RuntimeManager.PlayOneShot(deselect);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for FMOD for Unity (FMODUnity): no audio engine; starting an event writes "sound <path>" to
+// Stand-in for FMOD for Unity (FMODUnity): no audio engine; playing an event writes "sound <path>" to
 // standard output, the stand-in's speaker.
 using System;
 
@@ -10,16 +10,10 @@ public struct EventReference
     public bool IsNull => string.IsNullOrEmpty(Path);
 }
 
-public class EventInstance
-{
-    readonly string _path;
-
-    internal EventInstance(string path) => _path = path;
-
-    public void start() => Console.WriteLine("sound " + _path);
-}
-
 public static class RuntimeManager
 {
-    public static EventInstance CreateInstance(EventReference reference) => new(reference.Path);
+    /// <summary>
+    /// Plays the event once: its instance is started and released, so the engine frees it when it ends.
+    /// </summary>
+    public static void PlayOneShot(EventReference reference) => Console.WriteLine("sound " + reference.Path);
 }
